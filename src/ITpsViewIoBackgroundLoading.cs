@@ -1,0 +1,7 @@
+namespace DRAVEVIO.Robotics.Tps.Controls
+{
+    public interface ITpsViewIoBackgroundLoading
+    {
+        void BackgroundLoad();
+    }
+}
