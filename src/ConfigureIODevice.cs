@@ -293,7 +293,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
           return;
         }
 
-        string sDeviceName = (radioButtonNewDevice.Checked) ? _deviceData.Name : comboBox_ConfNewDevice.Text;
+        string sDeviceName = (radioButtonNewDevice.Checked) ? textBoxNewDeviceName.Text : comboBox_ConfNewDevice.Text;
         bool bNewDevice = (radioButtonNewDevice.Checked) ? true : false;
         if (ConfigureDevice(sDeviceName, bNewDevice))
         {
@@ -1170,7 +1170,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                       uint deviceStartBit = m.DeviceMappingStart;
                       for (int i = 0; i < instance.Count; i++)
                       {
-                          string signalName = deviceName + "_" + tag + (signalCounter[tagIndex]++);
+                          string signalName = textBoxSignalPrefixName.Text + tag + (signalCounter[tagIndex]++);
 
                           int startBit = (int)deviceStartBit;
                           int stopBit = startBit + (int)instance.NumberOfBitsUsed - 1;
@@ -1178,7 +1178,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                           string bitSpec = startBit == stopBit ? startBit.ToString() : (startBit + "-" + stopBit);
 
                           signalCfg.CreateDefaultInstance(signalName);
-                          signalCfg.SetParameter(signalName, "Device", _deviceData.Name);
+                          signalCfg.SetParameter(signalName, "Device", deviceName);
                           signalCfg.SetParameter(signalName, "DeviceMap", bitSpec);
                           signalCfg.SetParameter(signalName, "SignalType", tag);
                       }

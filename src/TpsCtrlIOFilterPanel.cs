@@ -15,14 +15,12 @@ using System.Windows.Forms;
 
 using DRAVEVIO.Robotics;
 using DRAVEVIO.Robotics.Controllers;
-using DRAVEVIO.Robotics.Controllers.IOSystemDomain;
-using DRAVEVIO.Robotics.Controllers.RapidDomain;
 using DRAVEVIO.Robotics.Tps.Controls;
 using DRAVEVIO.Robotics.Tps.Windows.Forms;
 using DRAVEVIO.Robotics.Tps.Resources;
-using DRAVEVIO.Robotics.GTPU.Windows.Forms;
 using DRAVEVIO.Robotics.Dcl;
 using DRAVEVIO.Robotics.Tps.Settings;
+using Button = System.Windows.Forms.Button;
 
 namespace DRAVEVIO.Robotics.Tps.Controls
 {

@@ -571,6 +571,8 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 
 			foreach (IODataInfo unitinfo in unitCollection)
 			{
+				if (!this._sigDictionary.ContainsKey(unitinfo.Name)) // a device added by a warm restart
+					this.InitializeSignalDeviceMap();
 				IODataInfoCollection unitSignals = this._sigDictionary[unitinfo.Name];
                 foreach (IODataInfo signalinfo in unitSignals)
 				{

@@ -139,6 +139,24 @@ namespace DRAVEVIO.Robotics.Tps.Controls
             }
         }
 
+		protected void SetCmdBarItemClickHandler(EventHandler handler, int index)
+		{
+			try
+			{
+				// one handler per command bar position: detach the old one, attach the new one
+				MenuItem mi = Menu.MenuItems[index];
+				if (_curCmdBarItemHandlers[index] != null)
+					mi.Click -= _curCmdBarItemHandlers[index];
+				_curCmdBarItemHandlers[index] = handler;
+				if (handler != null)
+					mi.Click += handler;
+			}
+			catch (Exception e)
+			{
+				ExceptionHelp.GenerateException(this, "SetCmdBarItemClickHandler", e);
+			}
+		}
+
 		//------------------------------TpsCtrlTbPgDlg - Protected Methods (Virtual)
 		protected override void OnResize(EventArgs e)
 		{

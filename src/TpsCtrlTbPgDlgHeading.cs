@@ -151,6 +151,8 @@ namespace DRAVEVIO.Robotics.Tps.Controls
             try{
                 if(!_suspendLayout){
                     _brush.Color = _borderColor;
+                    if (_bUpperBorder)
+                        pe.Graphics.FillRectangle(_brush, 0, 0, Width, _borderWidth);
 
                     SizeF size = pe.Graphics.MeasureString(_titleLabel, _font);
                     _brush.Color = this.ForeColor;
@@ -172,6 +174,9 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 
                     size = pe.Graphics.MeasureString(_instruction, _font);
                     pe.Graphics.DrawString(_instruction, _fontInstr, _brush, _leftIndent + _borderWidth, Height - _bottomIndent - size.Height);
+
+                    size = pe.Graphics.MeasureString(_itemOfTotalText, _fontSmall);
+                    pe.Graphics.DrawString(_itemOfTotalText, _fontSmall, _brush, Width - _rightIndent - _borderWidth - size.Width, Height - _bottomIndent - size.Height);
                 }
                 base.OnPaint (pe);
             }catch(Exception ex){

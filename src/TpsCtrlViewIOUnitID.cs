@@ -62,7 +62,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
             get { return _ioDataInfo;}
             set {
                 try {
-                    if ((value.Type != IODataType.UNIT) && (value.Type != IODataType.PNETMODULEUNIT))
+                    if ((value.Type != IODataType.IOBus) && (value.Type != IODataType.PNETMODULEUNIT))
                         throw new System.ArgumentException();
                     _ioDataInfo = value;
                     _ctrlTbPgHeading.TitleText = _ioDataInfo.Name;

@@ -15,10 +15,10 @@ using System.Windows.Forms;
 using System.Drawing;
 
 using DRAVEVIO.Robotics.Dcl;
-using DRAVEVIO.Robotics.GTPU.Windows.Forms;
 using DRAVEVIO.Robotics.Tps.Resources;
 using DRAVEVIO.Robotics.Tps.Windows.Forms;
 using DRAVEVIO.Robotics.Tps.Settings;
+using Button = System.Windows.Forms.Button;
 
 namespace DRAVEVIO.Robotics.Tps.Controls
 {
