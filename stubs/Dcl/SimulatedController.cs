@@ -1,7 +1,7 @@
 // Stand-in for the robot controller itself: the one simulated controller of the process, loaded
 // (lazily, on first use) from the controller file named by IO_CONTROLLER_FILE, by default
 // controller/Controller.xml beside the executable. Its public members are host side: they stand
-// for outside events (a reload, the operating-mode key, a user-rights change, a device or network
+// for outside events (a reload, the operating-mode key, the most-common list, a device or network
 // changing state) so tests and the example can drive the I/O view.
 //
 // The controller file:
@@ -118,16 +118,6 @@ namespace DRAVEVIO.Robotics.Dcl
             }
         }
 
-        /// <summary>The controller file in use.</summary>
-        public static string FilePath
-        {
-            get
-            {
-                EnsureLoaded();
-                return _file;
-            }
-        }
-
         /// <summary>Turns the operating-mode key: raises OperatingModeChange on every live Controller.</summary>
         public static void TurnKey(Controller.OperatingModeType mode)
         {
@@ -136,20 +126,6 @@ namespace DRAVEVIO.Robotics.Dcl
             foreach (Controller controller in _controllers.ToArray())
             {
                 controller.RaiseOperatingModeChange();
-            }
-        }
-
-        /// <summary>Grants or revokes a right of the current user (as a login of another user would).</summary>
-        public static void SetRight(string right, bool granted)
-        {
-            EnsureLoaded();
-            if (granted)
-            {
-                _rights.Add(right);
-            }
-            else
-            {
-                _rights.Remove(right);
             }
         }
 

@@ -80,34 +80,8 @@ namespace DRAVEVIO.Robotics.Tps.Windows.Forms
         protected override void OnPaint(PaintEventArgs e)
         {
             string shown = _title.Length == 0 ? Text : (Text.Length == 0 ? _title : _title + " " + Text);
-            TextFormatFlags flags = TextFormatFlags.NoPrefix;
-            switch (TextAlign)
-            {
-                case ContentAlignment.TopCenter:
-                case ContentAlignment.MiddleCenter:
-                case ContentAlignment.BottomCenter:
-                    flags |= TextFormatFlags.HorizontalCenter;
-                    break;
-                case ContentAlignment.TopRight:
-                case ContentAlignment.MiddleRight:
-                case ContentAlignment.BottomRight:
-                    flags |= TextFormatFlags.Right;
-                    break;
-            }
-            switch (TextAlign)
-            {
-                case ContentAlignment.MiddleLeft:
-                case ContentAlignment.MiddleCenter:
-                case ContentAlignment.MiddleRight:
-                    flags |= TextFormatFlags.VerticalCenter;
-                    break;
-                case ContentAlignment.BottomLeft:
-                case ContentAlignment.BottomCenter:
-                case ContentAlignment.BottomRight:
-                    flags |= TextFormatFlags.Bottom;
-                    break;
-            }
-            flags |= (_multiline || _wordWrap) ? TextFormatFlags.WordBreak : TextFormatFlags.SingleLine | TextFormatFlags.EndEllipsis;
+            TextFormatFlags flags = TextFormatFlags.NoPrefix
+                | ((_multiline || _wordWrap) ? TextFormatFlags.WordBreak : TextFormatFlags.SingleLine | TextFormatFlags.EndEllipsis);
             TextRenderer.DrawText(e.Graphics, shown, Font, ClientRectangle,
                 Enabled ? ForeColor : SystemColors.GrayText, flags);
         }
