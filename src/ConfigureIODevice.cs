@@ -144,7 +144,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
               _deviceData = null;
             }
 
-            if (tpsLabelSerialNumberIdValue != null)
+            if (tpsLabelSerialNumberId != null)
             {
               tpsLabelSerialNumberId.Dispose();
             }
@@ -166,7 +166,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
             }
             if ( tpsLabelStatus != null)
             {
-              tpsLabelStatusValue.Dispose();
+              tpsLabelStatus.Dispose();
             }
             if (groupBoxConfiguration != null)
             {
@@ -1013,12 +1013,14 @@ namespace DRAVEVIO.Robotics.Tps.Controls
           bool isDeviceConfigured = false;
           List<string> idleCandidateList = new List<string>();
           string valueInDB = "";
+          string configuredName = _deviceData.Name;
           for (int i = 0; i < ethernetIpDeviceCfgType.Instances.Length; i++)
           {
-              ethernetIpDeviceCfgType.GetParameter(_deviceData.Name, "Address", out valueInDB);
+              ethernetIpDeviceCfgType.GetParameter(ethernetIpDeviceCfgType.Instances[i].Name, "Address", out valueInDB);
               if (_deviceData.Attributes["Address"] == valueInDB)
               {
                   isDeviceConfigured = true;
+                  configuredName = ethernetIpDeviceCfgType.Instances[i].Name;
               }
 
               int haveMatch = Convert.ToInt32(_deviceData.Attributes["ConfigurationSize"]);
@@ -1069,7 +1071,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
           {
               tpsLabelStatusValue.Text = "Configured";
               string sValuetmp = "";
-              ethernetIpDeviceCfgType.GetParameter(_deviceData.Name, "Label", out sValuetmp);
+              ethernetIpDeviceCfgType.GetParameter(configuredName, "Label", out sValuetmp);
               tpsLabelValue.Text = sValuetmp;
 
               radioButtonNewDevice.Enabled = false;
@@ -1080,7 +1082,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
               radioButtonUpdateDevice.Enabled = true;
               radioButtonUpdateDevice.Checked = true;
               comboBox_ConfNewDevice.Enabled = true;
-              comboBox_ConfNewDevice.Items.Add(_deviceData.Name);
+              comboBox_ConfNewDevice.Items.Add(configuredName);
               comboBox_ConfNewDevice.SelectedIndex = 0;
               textBoxNewDeviceName.Text = "";
           }
@@ -1132,7 +1134,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                   ethernetIpDeviceCfgType.CreateDefaultInstance(deviceName);
                   foreach (string att in _deviceData.Attributes.Keys)
                   {
-                      if (att != "InputSize" || att != "OutputSize")
+                      if (att != "InputSize" && att != "OutputSize")
                       {
                           ethernetIpDeviceCfgType.SetParameter(deviceName, att, _deviceData.Attributes[att]);
                       }
@@ -1165,6 +1167,8 @@ namespace DRAVEVIO.Robotics.Tps.Controls
               {
                   foreach (var instance in m.Instances)
                   {
+                      if (instance.Code == InstanceCode.NotDefined)
+                          continue;
                       int tagIndex = (int)instance.Code - 8;
                       string tag = signalTags[tagIndex];
                       uint deviceStartBit = m.DeviceMappingStart;

@@ -116,6 +116,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 		/// <returns>True if closed</returns>
 		private bool Close()
 		{
+			bool closed = true;
 			if(_opened)
 			{
                 try
@@ -126,14 +127,14 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                 catch (Exception ex)
                 {
                     Etn.TraceHandledSystemExceptions(this, "Close", ex);
-                    _opened = true;
+                    closed = false;
                 }
 
 			}
-            // Whatever happened above, the device ends up marked closed, so the method returns
-            // true.
+            // Whatever happened above, the device ends up marked closed, so the next Open starts
+            // again (closing a stream that failed to close); a failed close returns false.
             _opened = false;
-			return (!_opened);
+			return closed;
 		}
         
 		#endregion

@@ -723,6 +723,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                         _textbox = null;
                         if (_numpad != null)
                         {
+                            _numpad.Target.TextChanged -= new EventHandler(_onTextChanged);
                             _numpad.Dispose();
                         }
                         _numpad = null;

@@ -31,6 +31,10 @@ namespace DRAVEVIO.Robotics.Tps.Controls
         /// releases them.
         /// </summary>
         private static int _refCnt = 0;
+        /// <summary>
+        /// Guards the count and the shared objects: the finalizer thread disposes too.
+        /// </summary>
+        private static readonly object _refLock = new object();
         private bool _isDisposed = false;
 
         /// <summary>
@@ -39,6 +43,10 @@ namespace DRAVEVIO.Robotics.Tps.Controls
         /// </summary>
         private static string _xmlRulesBuffer = string.Empty;
         private static string _xmlTextBuffer = string.Empty;
+        /// <summary>
+        /// The language the text buffer was read in; a change of language loads both files again.
+        /// </summary>
+        private static string _xmlTextLanguage = string.Empty;
 
         private const string _fileName = "TpsCtrlIOResourceManager.cs";
 
@@ -47,28 +55,33 @@ namespace DRAVEVIO.Robotics.Tps.Controls
         {
             try
             {
-                // Shared objects are created only when no instance is live. If creation throws,
-                // the increment below is skipped.
-                if (_refCnt == 0)
+                lock (_refLock)
                 {
-                    if (System.Environment.OSVersion.Platform != PlatformID.WinCE)
+                    // Shared objects are created only when no instance is live. If creation throws,
+                    // the increment below is skipped and the instance counts as disposed, so its
+                    // finalizer does not decrement.
+                    if (_refCnt == 0)
                     {
-                        if (_dclController == null)
+                        if (System.Environment.OSVersion.Platform != PlatformID.WinCE)
                         {
-                            _dclController = new Controller();
+                            if (_dclController == null)
+                            {
+                                _dclController = new Controller();
+                            }
                         }
-                    }
 
-                    if (_dclFS == null)
-                    {
-                        _dclFS = new FileSystem();
-                    }
-                }				
+                        if (_dclFS == null)
+                        {
+                            _dclFS = new FileSystem();
+                        }
+                    }				
 				
-                _refCnt++;
+                    _refCnt++;
+                }
             }
             catch (System.Exception ex)
             {
+                _isDisposed = true;
                 ExceptionHelp.GenerateException(this, "TpsCtrlIOResourceManager", ex);
             }
         }
@@ -96,8 +109,9 @@ namespace DRAVEVIO.Robotics.Tps.Controls
             string s = attributeValue;
             try
             {
-                // Loading is retried on any call while either buffer is still empty.
-                if (_xmlRulesBuffer == string.Empty || _xmlTextBuffer == string.Empty)
+                // Loading is retried on any call while either buffer is still empty, and done
+                // again when the language has changed.
+                if (_xmlRulesBuffer == string.Empty || _xmlTextBuffer == string.Empty || _xmlTextLanguage != TpsCultureInfo.GetLanguage())
                 {
                     uploadXMLFile();
                 }
@@ -132,7 +146,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
             string s = attributeName;
             try
             {
-                if (_xmlRulesBuffer == string.Empty || _xmlTextBuffer == string.Empty)
+                if (_xmlRulesBuffer == string.Empty || _xmlTextBuffer == string.Empty || _xmlTextLanguage != TpsCultureInfo.GetLanguage())
                 {
                     uploadXMLFile();
                 }
@@ -322,8 +336,8 @@ namespace DRAVEVIO.Robotics.Tps.Controls
         /// <summary>
         /// Off Windows CE, reads the files under the controller's system path, choosing the text
         /// file by the current language directory. On Windows CE, each file is copied into /Temp
-        /// through the shared FileSystem only if no copy exists there yet, and is then read from
-        /// /Temp.
+        /// through the shared FileSystem only if no copy exists there yet (the text file also when
+        /// the language has changed since it was last read), and is then read from /Temp.
         /// </summary>
         private static void uploadXMLFile()
         {
@@ -361,7 +375,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                     }
                     fileRules = @"/Temp/EIO_cfgrules.xml";
 
-                    if (!System.IO.File.Exists(@"/Temp/EIO_cfgtext.xml"))
+                    if (!System.IO.File.Exists(@"/Temp/EIO_cfgtext.xml") || _xmlTextLanguage != languageDir)
                     {
                         string s = string.Format(@"(RELEASE$)/language/{0}/Controller/Cfg/EIO_cfgtext.xml", languageDir);
                         _dclFS.GetFileUsingPath(s, @"/Temp/EIO_cfgtext.xml");
@@ -373,6 +387,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                 // loads both again.
                 _xmlRulesBuffer = readTextOfFile(fileRules);
                 _xmlTextBuffer = readTextOfFile(fileText);
+                _xmlTextLanguage = languageDir;
             }
             catch (GeneralException ex)
             {
@@ -390,10 +405,10 @@ namespace DRAVEVIO.Robotics.Tps.Controls
             string s = string.Empty;
             try
             {
-                System.IO.StreamReader sr = new System.IO.StreamReader(file);
-
-                s = sr.ReadToEnd();
-                sr.Close();
+                using (System.IO.StreamReader sr = new System.IO.StreamReader(file))
+                {
+                    s = sr.ReadToEnd();
+                }
             }
             catch (System.Exception ex)
             {
@@ -415,23 +430,26 @@ namespace DRAVEVIO.Robotics.Tps.Controls
         {
             try
             {
-                if (!_isDisposed)
+                lock (_refLock)
                 {
-                    _isDisposed = true;
-                    _refCnt--;
-                    if (_refCnt == 0)
+                    if (!_isDisposed)
                     {
-                        if (_dclFS != null)
+                        _isDisposed = true;
+                        _refCnt--;
+                        if (_refCnt == 0)
                         {
-                            _dclFS.Dispose();
-                        }
-                        _dclFS = null;
+                            if (_dclFS != null)
+                            {
+                                _dclFS.Dispose();
+                            }
+                            _dclFS = null;
 
-                        if (_dclController != null)
-                        {
-                            _dclController.Dispose();
+                            if (_dclController != null)
+                            {
+                                _dclController.Dispose();
+                            }
+                            _dclController = null;
                         }
-                        _dclController = null;
                     }
                 }
             }

@@ -436,7 +436,8 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				this._currentOpMode = this._dclCtrl.OperatingMode;
 
 				// Initialize Command Bar but ensure the proper signal type
-				this._adjustCommandBar((IODataInfo)this._listView.SelectedItem.Tag);
+				if (null != this._listView.SelectedItem)
+					this._adjustCommandBar((IODataInfo)this._listView.SelectedItem.Tag);
 			}
 			catch (DRAVEVIO.Robotics.GeneralException iex)
 			{
@@ -766,7 +767,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				if (this._busvirtualDictionary.Count > 0)
 				{
 					string deviceName = this.GetDeviceNameFromMap(signal.Name);
-					if (deviceName != null)
+					if (!string.IsNullOrEmpty(deviceName))
 					{
 						return this._busvirtualDictionary[deviceName];
 					}
@@ -790,7 +791,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 			int itemIndex = -1;
 			try
 			{
-				for (int i = this._listView.TopItem.Index; i < this._listView.TopItem.Index + _maxVisibleListViewItems; i++)
+				for (int i = this._listView.TopItem.Index; i < this._listView.TopItem.Index + _maxVisibleListViewItems && i < this._listView.Items.Count; i++)
 				{
 					IODataInfo iOInfo = (IODataInfo)this._listView.Items[i].Tag;
 					if (iOInfo.Url == sce.IOUnitInfo.Url)
@@ -824,7 +825,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 			int itemIndex = -1;
 			try
 			{
-				for (int i = this._listView.TopItem.Index; i < this._listView.TopItem.Index + _maxVisibleListViewItems; i++)
+				for (int i = this._listView.TopItem.Index; i < this._listView.TopItem.Index + _maxVisibleListViewItems && i < this._listView.Items.Count; i++)
 				{
 					IODataInfo iOInfo = (IODataInfo)this._listView.Items[i].Tag;
 					if (iOInfo.Url == sce.IOBusInfo.Url)
@@ -2765,13 +2766,16 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                     this.Controls.Add(this._lblRegExp);
                 }
 
-				this._lbActFilter = new TpsLabel();
-				this._lbActFilter.Size = new Size(100, 20);
-                this._lbActFilter.Location = new Point(279, 1);
-				this._lbActFilter.Font = TpsFont.Font10b;
-				this._lbActFilter.ForeColor = Color.Blue;
+				if (null == this._lbActFilter)
+				{
+					this._lbActFilter = new TpsLabel();
+					this._lbActFilter.Size = new Size(100, 20);
+					this._lbActFilter.Location = new Point(279, 1);
+					this._lbActFilter.Font = TpsFont.Font10b;
+					this._lbActFilter.ForeColor = Color.Blue;
+					this.MainPanel.Controls.Add(this._lbActFilter);
+				}
 				this._lbActFilter.Text = this._tpsRM.GetString("CINSTR_ACTIVEFILTER");
-				this.MainPanel.Controls.Add(this._lbActFilter);
 				this._lbActFilter.BringToFront();
 
 			}
@@ -2910,6 +2914,8 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 		{
 			try
 			{
+				// a warm restart may have given the devices other signals
+				this.InitializeSignalDeviceMap();
 				this._listView.SuspendLayout();
 				this._listView.Items.Clear();
 				if (this._listView.Items.Capacity < ios.Count)
@@ -2952,6 +2958,8 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 									String.Format("ShowSignals: The signal '{0}' can not be found.\n", info.Url));
 								continue;
 							}
+							ExceptionHelp.TraceUnhandledSystemExceptions(this, "ShowSignals", ex, " Could not read signal " + info.Name);
+							continue;
                         }
                     }
 
@@ -2985,9 +2993,10 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				    }
 
 				    Color valueColor = Color.Green;
+				    Color otherColor;
 				    item.SubItems.Add(this.ParseSignalColValue(_fpSettings.SignalViewLayout.Column2.Property, state, label, info, out valueColor));
-					item.SubItems.Add(this.ParseSignalColValue(_fpSettings.SignalViewLayout.Column3.Property, state, label, info, out valueColor) + unitMap);
-					item.SubItems.Add(this.ParseSignalColValue(_fpSettings.SignalViewLayout.Column4.Property, state, label, info, out valueColor));
+					item.SubItems.Add(this.ParseSignalColValue(_fpSettings.SignalViewLayout.Column3.Property, state, label, info, out otherColor) + unitMap);
+					item.SubItems.Add(this.ParseSignalColValue(_fpSettings.SignalViewLayout.Column4.Property, state, label, info, out otherColor));
 
                     item.SubItems[item.SubItems.Count - 3].ForeColor = valueColor;
                     item.Tag = info;

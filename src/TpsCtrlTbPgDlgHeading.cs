@@ -172,7 +172,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                         pe.Graphics.DrawString(_titleText, _font, _brush, _leftIndent + size.Width + _borderWidth, _topIndent);
                     }
 
-                    size = pe.Graphics.MeasureString(_instruction, _font);
+                    size = pe.Graphics.MeasureString(_instruction, _fontInstr);
                     pe.Graphics.DrawString(_instruction, _fontInstr, _brush, _leftIndent + _borderWidth, Height - _bottomIndent - size.Height);
 
                     size = pe.Graphics.MeasureString(_itemOfTotalText, _fontSmall);

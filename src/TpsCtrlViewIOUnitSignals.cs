@@ -135,6 +135,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
         {
             try
             {
+                _ioFilterPnl.FilterButtonClick -= new EventHandler(_onFilterPnl_FilterButtonClick);
                 CloseMe();
                 _bIsActive = false;
             }catch(Exception ex)

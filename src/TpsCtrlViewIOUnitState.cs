@@ -272,6 +272,13 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                         return;
                     }
 
+                    // the unit had no data when the list was built (an error is shown instead): build it now
+                    if (!MainPanel.Controls.Contains(_listView) || _listView.Items.Count != inDatas.Length + outDatas.Length)
+                    {
+                        IODataInfo = _ioDataInfo;
+                        return;
+                    }
+
                     // we stop updates until all the items have been added...
                     _listView.SuspendLayout();
 
@@ -409,7 +416,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                     }
                     else
                     {
-                        Menu.MenuItems[0].Enabled = true;
+                        BeginInvoke(new MethodInvoker(delegate { Menu.MenuItems[0].Enabled = true; }));
                         BeginInvoke(new EventHandler(IOUnitBitmapChanged), new object[] { sender, args });
                     }
                 }

@@ -119,6 +119,21 @@ namespace IOView.Tests
                 other.DisableIOUnit(other.IOUnits.Cast<IODataInfo>().First(u => u.Name == "d651"));
                 Application.DoEvents();
                 Assert.Contains(ViewHarness.All(state).OfType<System.Windows.Forms.Label>(), l => l.Text == "The I/O device d651 is disabled.");
+
+                // Opened on the device disabled meanwhile (its row not yet updated), the view shows
+                // the bits once the device is enabled again.
+                IODataInfo d651 = other.IOUnits.Cast<IODataInfo>().First(u => u.Name == "d651");
+                h.Press(h.BarButton("CancelItem", state));
+                other.EnableIOUnit(d651);
+                h.View.TabPageDeActivate();
+                other.DisableIOUnit(d651);
+                h.View.TabPageActivate();
+                h.Press(h.Bar(4));
+                state = h.Dialog<TpsCtrlViewIOUnitState>();
+                other.EnableIOUnit(d651);
+                Application.DoEvents();
+                Assert.Empty(ViewHarness.Boxes());
+                Assert.Equal("0 0 0 0 1 1 1 0", h.Column(1, state)[0]);
             }
         }
 
@@ -184,6 +199,7 @@ namespace IOView.Tests
                 Assert.Equal("The network DeviceNet has been configured.\nThe change takes effect after a restart. Restart now?", h.Answer("Yes"));
                 h.ViewList("All signals");
                 Assert.Contains("scan1", h.Column(0));
+                Assert.Equal("d651", h.Cell("scan1", 3));
             }
         }
 
@@ -192,12 +208,23 @@ namespace IOView.Tests
         {
             using (ViewHarness h = new ViewHarness())
             {
-                h.ViewList("I/O devices");
-                h.Tap("LocalIO");
-                h.Choose(4, "Configure Local I/O");
-                ConfigureIODevice dialog = h.Dialog<ConfigureIODevice>();
-                Assert.Contains(ViewHarness.All(dialog).OfType<TpsLabel>(), l => l.Text == "Not configured");
+                ConfigureIODevice dialog = OpenConfigureLocalIO(h);
+                Assert.Contains(ViewHarness.All(dialog).OfType<TpsLabel>(), l => l.Text == "Configured");
+                h.Press(h.BarButton("ActionItem", dialog));
+                Assert.Contains("warm restart", h.Answer("Yes"));
+                h.Press(h.BarButton("CancelItem", dialog));
 
+                h.ViewList("All signals");
+                Assert.Equal(new[] { "LocalIOAI1", "LocalIOAO1", "LocalIODI1", "LocalIODI2", "LocalIODI3", "LocalIODI4", "LocalIODO1", "LocalIODO2", "LocalIODO3", "LocalIODO4" },
+                    h.Column(0).Where(n => n.StartsWith("LocalIO")));
+                Assert.Equal("LocalIO", h.Cell("LocalIODI1", 3));
+            }
+            // A device at an address no device is configured at is created under the typed name;
+            // a module instance of no known kind gets no signal.
+            using (ViewHarness h = new ViewHarness(c => c.Replace(">192.0.2.20</Parameter>", ">192.0.2.29</Parameter>").Replace("0B01 1000", "0501 1000")))
+            {
+                ConfigureIODevice dialog = OpenConfigureLocalIO(h);
+                Assert.Contains(ViewHarness.All(dialog).OfType<TpsLabel>(), l => l.Text == "Not configured");
                 h.Press(ViewHarness.All(dialog).OfType<Button>().First(b => b.Text == "ABC...."));
                 AlphaPad pad = h.Dialog<AlphaPad>();
                 pad.Controls.Find("Text", true).First().Text = "Cell_IO";
@@ -209,10 +236,18 @@ namespace IOView.Tests
                 h.ViewList("I/O devices");
                 Assert.Contains("Cell_IO", h.Column(0));
                 h.ViewList("All signals");
-                Assert.Equal(new[] { "LocalIOAI1", "LocalIOAO1", "LocalIODI1", "LocalIODI2", "LocalIODI3", "LocalIODI4", "LocalIODO1", "LocalIODO2", "LocalIODO3", "LocalIODO4" },
+                Assert.Equal(new[] { "LocalIOAI1", "LocalIODI1", "LocalIODI2", "LocalIODI3", "LocalIODI4", "LocalIODO1", "LocalIODO2", "LocalIODO3", "LocalIODO4" },
                     h.Column(0).Where(n => n.StartsWith("LocalIO")));
                 Assert.Equal("Cell_IO", h.Cell("LocalIODI1", 3));
             }
+        }
+
+        static ConfigureIODevice OpenConfigureLocalIO(ViewHarness h)
+        {
+            h.ViewList("I/O devices");
+            h.Tap("LocalIO");
+            h.Choose(4, "Configure Local I/O");
+            return h.Dialog<ConfigureIODevice>();
         }
 
         [Fact]

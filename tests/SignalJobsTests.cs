@@ -250,6 +250,7 @@ namespace IOView.Tests
         {
             using (ViewHarness h = new ViewHarness(c => c.Replace("OperatingMode=\"ManualReducedSpeed\"", "OperatingMode=\"Auto\"")))
             {
+                SimulatedController.TurnKey(Controller.OperatingModeType.Auto); // no row selected yet
                 h.ViewList("Digital outputs");
                 h.Tap("do1");
                 h.Press(h.Bar(2));
