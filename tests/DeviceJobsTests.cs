@@ -116,13 +116,13 @@ namespace IOView.Tests
 
                 SimulatedController.SetUnitPhysicalState("d651", IOUnitPhysicalState.Running);
                 IOSystem other = new IOSystem();
-                other.DisableIOUnit(other.IOUnits.Cast<IODataInfo>().First(u => u.Name == "d651"));
+                IODataInfo d651 = other.IOUnits.Cast<IODataInfo>().First(u => u.Name == "d651");
+                other.DisableIOUnit(d651);
                 Application.DoEvents();
                 Assert.Contains(ViewHarness.All(state).OfType<System.Windows.Forms.Label>(), l => l.Text == "The I/O device d651 is disabled.");
 
                 // Opened on the device disabled meanwhile (its row not yet updated), the view shows
                 // the bits once the device is enabled again.
-                IODataInfo d651 = other.IOUnits.Cast<IODataInfo>().First(u => u.Name == "d651");
                 h.Press(h.BarButton("CancelItem", state));
                 other.EnableIOUnit(d651);
                 h.View.TabPageDeActivate();
