@@ -662,7 +662,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
       try
       {
         AlphaPad p = (AlphaPad)sender;
-        DialogResult result = (DialogResult)p.DialogResult;
+        DialogResult result = p.DialogResult;
       }
       catch (Exception ex)
       {
@@ -675,7 +675,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
       try
       {
         AlphaPad p = sender as AlphaPad;
-        if (((DialogResult)p.DialogResult) == DialogResult.OK)
+        if (p.DialogResult == DialogResult.OK)
         {
           if (iAlphaPad == 0)
           {
@@ -1118,8 +1118,8 @@ namespace DRAVEVIO.Robotics.Tps.Controls
               }
               CfgType ethernetIpDeviceCfgType = new CfgType(_enipCfgTypeInfo);
 
-              uint bitSize = (uint)(_deviceData.InputBitSize) / 8;
-              uint outByteSize = (uint)(_deviceData.OutputBitSize) / 8;
+              uint bitSize = _deviceData.InputBitSize / 8;
+              uint outByteSize = _deviceData.OutputBitSize / 8;
               if (bitSize * 8 < _deviceData.InputBitSize)
               {
                   bitSize++;

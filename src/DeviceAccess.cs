@@ -230,7 +230,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
         public void PackENIPHeader(byte serviceCode, string path, byte[] data, out byte[] rawData)
         {
             //the EPath is given as a string, the first byte contains the amount of Ascii characters
-            byte requestPathSize = (byte)1; //EPath is only 1 character
+            byte requestPathSize = 1; //EPath is only 1 character
 
             // The payload length is 0 when data is null, so a request can carry the path alone.
             int nDataLength = 0;

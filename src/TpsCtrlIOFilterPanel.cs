@@ -354,7 +354,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                 _tabCtrl.TabPages.Add(_tbCategory);
                 _tabCtrl.TabPages.Add(_tbSettings);
                 //-----------------------
-                ((TpsABCTabPage)_tabCtrl.TabPages[0]).Text = _tpsRM.GetString("VIEWIO_TXT_FLTPNL_NAME");
+                _tabCtrl.TabPages[0].Text = _tpsRM.GetString("VIEWIO_TXT_FLTPNL_NAME");
             }
             catch (GeneralException ex)
             {

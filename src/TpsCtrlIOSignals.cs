@@ -128,9 +128,9 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 						}
 						this._dclCtrl = null;
 
-						if ((null != this.Menu) && ((Menu)this.Menu.MenuItems[4]).MenuItems.Count > 0)
+						if ((null != this.Menu) && this.Menu.MenuItems[4].MenuItems.Count > 0)
 						{
-							((Menu)this.Menu.MenuItems[4]).MenuItems.Clear();
+							this.Menu.MenuItems[4].MenuItems.Clear();
 						}
 					}
 					base.Dispose(disposing);
@@ -272,11 +272,11 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 					{
 						if (((int)this._selIODataInfo.FilterType & (int)IOFilterType.Group) > 0 || ((int)this._selIODataInfo.FilterType & (int)IOFilterType.Analog) > 0)
 						{
-							((Menu)base.Menu).MenuItems[1].Toggle = ( InternalStateType.Normal == this._internalState ? true : false);
+							base.Menu.MenuItems[1].Toggle = ( InternalStateType.Normal == this._internalState ? true : false);
 						}
 
 						// block signal items
-						((Menu)base.Menu).MenuItems[3].Toggle = this._toggleBtnAllowed(this._selIODataInfo);
+						base.Menu.MenuItems[3].Toggle = this._toggleBtnAllowed(this._selIODataInfo);
 
 						// unit item
 						if (this._selIODataInfo.Type == IODataType.IOUnit)
@@ -847,7 +847,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 						IODataInfo iinfo = (IODataInfo)item.Tag;
 						if (iinfo.Name == "DeviceNet")
 						{
-							((Menu)this.Menu).MenuItems[2].Text = this._tpsRM.GetString("VIEWIO_TXT_BTNSTART");
+							this.Menu.MenuItems[2].Text = this._tpsRM.GetString("VIEWIO_TXT_BTNSTART");
 							this.Menu.MenuItems[2].Enabled = this.EnableBusStartButton((IODataInfo)item.Tag);
 						}
 						else
@@ -900,7 +900,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                 {
                     this._ctrlViewIOUnitState = new TpsCtrlViewIOUnitState(this._dclIO);
                 }
-                this._ctrlViewIOUnitState.IODataInfo = (IODataInfo)this._selIODataInfo;
+                this._ctrlViewIOUnitState.IODataInfo = this._selIODataInfo;
 
                 this._ctrlViewIOUnitState.ShowMe(this._getTabControl());
 			}
@@ -921,7 +921,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				{
 					this._ctrlViewIOUnitID = new TpsCtrlViewIOUnitID(this._dclIO);
 				}
-				this._ctrlViewIOUnitID.IODataInfo = (IODataInfo)this._selIODataInfo;
+				this._ctrlViewIOUnitID.IODataInfo = this._selIODataInfo;
 
 				this._ctrlViewIOUnitID.Closed += new EventHandler(this._onIOUnitIDClosed); 
 
@@ -1091,7 +1091,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				{
 				    this._ctrlViewIOUnitSignals = new TpsCtrlViewIOUnitSignals(this._dclIO);
                 }
-			    this._ctrlViewIOUnitSignals.IODataInfo = (IODataInfo)this._selIODataInfo;
+			    this._ctrlViewIOUnitSignals.IODataInfo = this._selIODataInfo;
 
 				this._ctrlViewIOUnitSignals.Closed += new EventHandler(this._onIOUnitsSignalsClosed);
 
@@ -1173,7 +1173,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                     msgBoxIcon = MessageBoxIcon.Error;
                 }
 
-                GTPUMessageBox.Show((Control)this.Parent, null, msg, msgTitle, msgBoxIcon, MessageBoxButtons.OK);
+                GTPUMessageBox.Show(this.Parent, null, msg, msgTitle, msgBoxIcon, MessageBoxButtons.OK);
             }
 			catch (Exception ex)
 			{
@@ -1322,11 +1322,11 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				{
 					if (sender.Equals(this.Menu.MenuItems[1]))
 					{
-						val = (float)0;
+						val = 0;
 					}
 					else
 					{
-						val = (float)1;
+						val = 1;
 					}
 					this._dclIO.WriteSignal(this._selIODataInfo, val);
 					ListViewItem selItem = this._listView.Items[this._listView.SelectedIndex];
@@ -1375,7 +1375,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 					msgBoxIcon = MessageBoxIcon.Error;
 				}
 
-				GTPUMessageBox.Show((Control)this.Parent, null, msg, msgTitle, msgBoxIcon, MessageBoxButtons.OK);
+				GTPUMessageBox.Show(this.Parent, null, msg, msgTitle, msgBoxIcon, MessageBoxButtons.OK);
 
 			}
 			catch (Exception ex)
@@ -1432,7 +1432,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 					msgBoxIcon = MessageBoxIcon.Error;
 				}
 
-				GTPUMessageBox.Show((Control)this.Parent, null, msg, msgTitle, msgBoxIcon, MessageBoxButtons.OK);
+				GTPUMessageBox.Show(this.Parent, null, msg, msgTitle, msgBoxIcon, MessageBoxButtons.OK);
 			}
 			catch (Exception ex)
 			{
@@ -1997,49 +1997,49 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                     this.Menu.MenuItems[3].Enabled = true;
                     int nextItem = 2;
 
-					if (((Menu)this.Menu.MenuItems[4]).MenuItems.Count > 0)
+					if (this.Menu.MenuItems[4].MenuItems.Count > 0)
 					{
-						if (((Menu)this.Menu.MenuItems[4]).MenuItems[0] != null)
+						if (this.Menu.MenuItems[4].MenuItems[0] != null)
 						{
-							((Menu)this.Menu.MenuItems[4]).MenuItems[0].Click -= new EventHandler(this._onViewUnitStateClick);
+							this.Menu.MenuItems[4].MenuItems[0].Click -= new EventHandler(this._onViewUnitStateClick);
 						}
-						if (((Menu)this.Menu.MenuItems[4]).MenuItems[1] != null)
+						if (this.Menu.MenuItems[4].MenuItems[1] != null)
 						{
-							((Menu)this.Menu.MenuItems[4]).MenuItems[1].Click -= new EventHandler(this._onUnitIDClick);
+							this.Menu.MenuItems[4].MenuItems[1].Click -= new EventHandler(this._onUnitIDClick);
 						}
-						if (((Menu)this.Menu.MenuItems[4]).MenuItems.Count > nextItem)
+						if (this.Menu.MenuItems[4].MenuItems.Count > nextItem)
 						{
-							if (((Menu)this.Menu.MenuItems[4]).MenuItems[2] != null)
+							if (this.Menu.MenuItems[4].MenuItems[2] != null)
 							{
-								((Menu)this.Menu.MenuItems[4]).MenuItems[2].Click -= new EventHandler(this._displayDialogBox);
+								this.Menu.MenuItems[4].MenuItems[2].Click -= new EventHandler(this._displayDialogBox);
 							}
 						}
 
-						((Menu)this.Menu.MenuItems[4]).MenuItems.Clear();
+						this.Menu.MenuItems[4].MenuItems.Clear();
 					}
 
 					string bus = ((TpsCtrlIOUnitInfo)this._listView.SelectedItem.Tag).Bus;
 					if ( bus.ToLower().StartsWith("EtherNetIP".ToLower()) && dataInfo.Name != "EN_Internal_Device" ||
 						(bus.ToLower().StartsWith("EtherNetIP".ToLower()) || bus.ToLower().StartsWith("PROFINET".ToLower())) && bus.EndsWith("Anybus"))
 					{
-						((Menu)this.Menu.MenuItems[4]).MenuItems.Add(new MenuItem(this._tpsRM.GetString("VIEWIO_TXT_VIEWCMDSTATE")));
-						((Menu)this.Menu.MenuItems[4]).MenuItems.Add(new MenuItem(this._tpsRM.GetString("VIEWIO_TXT_VIEWUNITSTATETITLEINDENTIFICATION")));
+						this.Menu.MenuItems[4].MenuItems.Add(new MenuItem(this._tpsRM.GetString("VIEWIO_TXT_VIEWCMDSTATE")));
+						this.Menu.MenuItems[4].MenuItems.Add(new MenuItem(this._tpsRM.GetString("VIEWIO_TXT_VIEWUNITSTATETITLEINDENTIFICATION")));
 
 						if (bus.ToLower().StartsWith("EtherNetIP".ToLower()))
 						{
-							((Menu)this.Menu.MenuItems[4]).MenuItems.Add(new MenuItem("Configure Local I/O"));
+							this.Menu.MenuItems[4].MenuItems.Add(new MenuItem("Configure Local I/O"));
 						}
 						this.Menu.MenuItems[4].Text = "Actions";
 						this.Menu.MenuItems[4].Enabled = true;
 						this.SetCmdBarItemClickHandler(null, 4);
-						((Menu)this.Menu.MenuItems[4]).MenuItems[0].Enabled =
-                            ((Menu)this.Menu.MenuItems[4]).MenuItems[1].Enabled =
+						this.Menu.MenuItems[4].MenuItems[0].Enabled =
+                            this.Menu.MenuItems[4].MenuItems[1].Enabled =
 							(this._dclIO.GetIOUnitPhysicalState(dataInfo) == IOUnitPhysicalState.Running);
-						((Menu)this.Menu.MenuItems[4]).MenuItems[0].Click += new EventHandler(this._onViewUnitStateClick);
-						((Menu)this.Menu.MenuItems[4]).MenuItems[1].Click += new EventHandler(this._onUnitIDClick);
+						this.Menu.MenuItems[4].MenuItems[0].Click += new EventHandler(this._onViewUnitStateClick);
+						this.Menu.MenuItems[4].MenuItems[1].Click += new EventHandler(this._onUnitIDClick);
 						if (bus.ToLower().StartsWith("EtherNetIP".ToLower()))
 						{
-							((Menu)this.Menu.MenuItems[4]).MenuItems[2].Click += new EventHandler(_displayDialogBox);
+							this.Menu.MenuItems[4].MenuItems[2].Click += new EventHandler(_displayDialogBox);
 						}
                     }
 					else
@@ -2073,12 +2073,12 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                     this.Menu.MenuItems[2].Width = 128;
                     this.Menu.MenuItems[3].Text = string.Empty;
 
-					((Menu)this.Menu.MenuItems[3]).MenuItems.Clear();
+					this.Menu.MenuItems[3].MenuItems.Clear();
                     this.Menu.MenuItems[3].Enabled = false;
                     this.Menu.MenuItems[3].Toggle = false;
                     
                     this.Menu.MenuItems[4].Text = string.Empty;
-					((Menu)this.Menu.MenuItems[4]).MenuItems.Clear();
+					this.Menu.MenuItems[4].MenuItems.Clear();
                     this.Menu.MenuItems[4].Enabled = false;
 					this.SetCmdBarItemClickHandler(null, 3);
 					this.SetCmdBarItemClickHandler(null, 4);
@@ -2116,7 +2116,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 					{
 						_busName = dataInfo.Name;
 						this.Menu.MenuItems[4].Text =_tpsRM.GetString("VIEWIO_TXT_VIEWCMDSCANEDS");
-						((Menu)this.Menu.MenuItems[4]).MenuItems.Clear();
+						this.Menu.MenuItems[4].MenuItems.Clear();
 						if (busStateEnablingFactor == true)
 						{
 							if (ctrlOpModeIsManual == true)
@@ -2169,7 +2169,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 		private void SetUpConfigureMenu(IOBusPhysicalState _busState, bool _ctrlOpModeIsManual, bool _busStateEnablingFactor)
         {
             this.Menu.MenuItems[4].Text = this._tpsRM.GetString("VIEWIO_TXT_VIEWCMDCONFFIGURE");
-            ((Menu)this.Menu.MenuItems[4]).MenuItems.Clear();
+            this.Menu.MenuItems[4].MenuItems.Clear();
             if (_busStateEnablingFactor == true)
             {
                 if (_ctrlOpModeIsManual == true)
@@ -2180,16 +2180,16 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 
             MenuItem tmpMenuItem = new MenuItem(this._tpsRM.GetString("VIEWIO_TXT_VIEWCMDBOTHSIGNALS"));
             tmpMenuItem.Click += new EventHandler(_onIOBusConfigureClick);
-            ((Menu)this.Menu.MenuItems[4]).MenuItems.Add(tmpMenuItem);
+            this.Menu.MenuItems[4].MenuItems.Add(tmpMenuItem);
             tmpMenuItem = new MenuItem(this._tpsRM.GetString("VIEWIO_TXT_VIEWCMDGROUPSIGNALS"));
             tmpMenuItem.Click += new EventHandler(_onIOBusConfigureClick);
-            ((Menu)this.Menu.MenuItems[4]).MenuItems.Add(tmpMenuItem);
+            this.Menu.MenuItems[4].MenuItems.Add(tmpMenuItem);
             tmpMenuItem = new MenuItem(this._tpsRM.GetString("VIEWIO_TXT_VIEWCMDBITSIGNALS"));
             tmpMenuItem.Click += new EventHandler(_onIOBusConfigureClick);
-            ((Menu)this.Menu.MenuItems[4]).MenuItems.Add(tmpMenuItem);
+            this.Menu.MenuItems[4].MenuItems.Add(tmpMenuItem);
             tmpMenuItem = new MenuItem(this._tpsRM.GetString("VIEWIO_TXT_VIEWCMDONLYUNITS"));
             tmpMenuItem.Click += new EventHandler(_onIOBusConfigureClick);
-            ((Menu)this.Menu.MenuItems[4]).MenuItems.Add(tmpMenuItem);
+            this.Menu.MenuItems[4].MenuItems.Add(tmpMenuItem);
         }
 
         protected void _onIOBusConfigureClick(object sender, EventArgs args)
@@ -2529,7 +2529,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                     this.Menu.MenuItems[4].Toggle = false;
                     this.Menu.MenuItems[4].Enabled = false;
                     this.Menu.MenuItems[4].Text = string.Empty;
-                    ((Menu)this.Menu.MenuItems[4]).MenuItems.Clear();
+                    this.Menu.MenuItems[4].MenuItems.Clear();
                     this.SetCmdBarItemClickHandler(null, 4);
                 }
 				else if (type == IODataType.IOUnit)
@@ -2545,7 +2545,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                     this.Menu.MenuItems[4].Toggle = false;
                     this.Menu.MenuItems[4].Enabled = false;
                     this.Menu.MenuItems[4].Text = string.Empty;
-                    ((Menu)this.Menu.MenuItems[4]).MenuItems.Clear();
+                    this.Menu.MenuItems[4].MenuItems.Clear();
                     this.SetCmdBarItemClickHandler(null, 1);
 					this.SetCmdBarItemClickHandler(null, 2);
                     this.SetCmdBarItemClickHandler(null, 3);
@@ -2566,7 +2566,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                     this.Menu.MenuItems[4].Toggle = false;
                     this.Menu.MenuItems[4].Enabled = false;
                     this.Menu.MenuItems[4].Text = string.Empty;
-                    ((Menu)this.Menu.MenuItems[4]).MenuItems.Clear();
+                    this.Menu.MenuItems[4].MenuItems.Clear();
                     this.SetCmdBarItemClickHandler(null, 1);
 					this.SetCmdBarItemClickHandler(null, 2);
 					this.SetCmdBarItemClickHandler(null, 3);
@@ -2615,7 +2615,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				this._ioFilterPnl.Visible = true;
 				this._ioFilterPnl.Show();
 				this._ioFilterPnl.BringToFront();
-				((Menu)this.Menu).MenuItems[0].Pressed = true;
+				this.Menu.MenuItems[0].Pressed = true;
 			}
 			catch (GeneralException ex)
 			{
@@ -2795,18 +2795,18 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				//layout the menubuttons status...with some regards to the panel state ( visible/hidden)
 				if (null != this._ioFilterPnl && true == this._ioFilterPnl.Visible)
 				{
-					((Menu)this.Menu).MenuItems[0].Pressed = true;
+					this.Menu.MenuItems[0].Pressed = true;
 				}
 				else
 				{
-					((Menu)this.Menu).MenuItems[0].Pressed = false;
+					this.Menu.MenuItems[0].Pressed = false;
 				}
 
-				((Menu)this.Menu).MenuItems[0].Toggle = true;
-				((Menu)this.Menu).MenuItems[0].Enabled = true;
-				((Menu)this.Menu).MenuItems[0].Text = string.Empty;
-                ((Menu)this.Menu).MenuItems[0].Image = this._tpsRM.GetImage(@"Filter32.png");
-				((Menu)this.Menu).MenuItems[0].ImageSelected = this._tpsRM.GetImage(@"Filter32.png");
+				this.Menu.MenuItems[0].Toggle = true;
+				this.Menu.MenuItems[0].Enabled = true;
+				this.Menu.MenuItems[0].Text = string.Empty;
+                this.Menu.MenuItems[0].Image = this._tpsRM.GetImage(@"Filter32.png");
+				this.Menu.MenuItems[0].ImageSelected = this._tpsRM.GetImage(@"Filter32.png");
 				this.SetCmdBarItemClickHandler(new EventHandler(this._onFilterMenuItemClick), 0);
 			}
 			catch (GeneralException ex)
@@ -3236,29 +3236,29 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				tmpMenuItem.Text = string.Empty;
 				tmpMenuItem.Width = 100;
 				tmpMenuItem.Enabled = false;
-				((Menu)this.Menu).MenuItems.Add(tmpMenuItem);
+				this.Menu.MenuItems.Add(tmpMenuItem);
 
 				tmpMenuItem = new MenuItem();
 				tmpMenuItem.Text = string.Empty;
 				tmpMenuItem.Width = 28;
 				tmpMenuItem.Enabled = false;
-				((Menu)this.Menu).MenuItems.Add(tmpMenuItem);
+				this.Menu.MenuItems.Add(tmpMenuItem);
 
 				tmpMenuItem = new MenuItem();
 				tmpMenuItem.Text = string.Empty;
 				tmpMenuItem.Enabled = false;
-				((Menu)this.Menu).MenuItems.Add(tmpMenuItem);
+				this.Menu.MenuItems.Add(tmpMenuItem);
 
 				tmpMenuItem = new MenuItem();
 				tmpMenuItem.Text = string.Empty;
 				tmpMenuItem.Enabled = false;
-				((Menu)this.Menu).MenuItems.Add(tmpMenuItem);
+				this.Menu.MenuItems.Add(tmpMenuItem);
 
 				tmpMenuItem = new MenuItem();
 				tmpMenuItem.DockToRight = true;
 				tmpMenuItem.Text = string.Empty;
 				tmpMenuItem.Enabled = false;
-				((Menu)this.Menu).MenuItems.Add(tmpMenuItem);
+				this.Menu.MenuItems.Add(tmpMenuItem);
 			}
 			catch (Exception ex)
 			{

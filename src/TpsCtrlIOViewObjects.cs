@@ -427,7 +427,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls {
         _listView.Columns.Clear();
 
         int columnWidth = Convert.ToInt32(_listView.Width * 0.35);
-        int columnWidth2 = Convert.ToInt32((_listView.Width - columnWidth) / 3);
+        int columnWidth2 = (_listView.Width - columnWidth) / 3;
         _listView.Columns.Add(_tpsRM.GetString("VIEWIO_TXT_VIEWBUSESCLMN1"), columnWidth, HorizontalAlignment.Left);
         _listView.Columns.Add(_tpsRM.GetString("VIEWIO_TXT_VIEWBUSESCLMN2"), columnWidth2+35, HorizontalAlignment.Left);
         _listView.Columns.Add(_tpsRM.GetString("VIEWIO_TXT_VIEWBUSESCLMN3"), columnWidth, HorizontalAlignment.Left);

@@ -529,7 +529,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
             try
             {
                 // An empty box keeps its previous colour; the Done path replaces it with 0.
-                if ((string)_tbNOfItems.Text != string.Empty)
+                if (_tbNOfItems.Text != string.Empty)
                 {
                     // Non-numeric or oversized text throws here and the colour stays as it was.
                     // For example, "2049" turns red, while "2048" and "0" are black.
