@@ -294,8 +294,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
         }
 
         string sDeviceName = (radioButtonNewDevice.Checked) ? textBoxNewDeviceName.Text : comboBox_ConfNewDevice.Text;
-        bool bNewDevice = (radioButtonNewDevice.Checked) ? true : false;
-        if (ConfigureDevice(sDeviceName, bNewDevice))
+        if (ConfigureDevice(sDeviceName, radioButtonNewDevice.Checked))
         {
           GTPUMessageBox.Show(this, new MessageBoxEventHandler(WarmStart_Ack), "Device Configured \n\n" + _tpsRM.GetString("VIEWCPSP_TXT_WARM_RESTART"), _tpsRM.GetString("VIEWCPSP_TXT_RESTART"), System.Windows.Forms.MessageBoxIcon.Asterisk, System.Windows.Forms.MessageBoxButtons.YesNo);
         }        

@@ -157,8 +157,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 						this._borderRect = new Rectangle(this._ioUnitFuncPnl.Location.X - 1, this._ioUnitFuncPnl.Location.Y - 1, this._ioUnitFuncPnl.Width + 2, this._ioUnitFuncPnl.Height + 2);
 					}
 
-					int XStart = this._borderRect.Left, YStart = this._borderRect.Top, Width = this._borderRect.Width, Height = this._borderRect.Height;
-					e.Graphics.DrawRectangle(this._penSolidBorder, XStart, YStart, Width, Height);
+					e.Graphics.DrawRectangle(this._penSolidBorder, this._borderRect);
 				}
 			}
 			catch (Exception ex)
@@ -731,9 +730,6 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 
 		private void _onSignalChanged(object sender, IOSignalChangeEventArgs sce)
 		{
-			string digFormat = IOSettings.DigitalFormat;
-
-			int itemIndex = -1;
 			List<int> itemList = new List<int>(2);
 			try
 			{
@@ -750,8 +746,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 
 				for (int j = 0; j < itemList.Count; j++)
 				{
-					itemIndex = itemList[j];
-					this._onUpdateItem(itemIndex, sce);
+					this._onUpdateItem(itemList[j], sce);
 				}
 			}
 			catch (Exception ex)

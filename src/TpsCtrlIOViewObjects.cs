@@ -854,8 +854,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls {
     #endregion
 
     private void _hideActiveFilter() {
-      string filterText = string.Empty;
-      _lbActFilter.Text = filterText;
+      _lbActFilter.Text = string.Empty;
       base.Menu.MenuItems[0].Width = 0;
       base.Menu.MenuItems[0].Image = null;
       base.Menu.MenuItems[0].Pressed = false;
