@@ -897,7 +897,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                       moduleData.Instances.Add(instanceData);
                       moduleData.DeviceMappingStart = iNumberOfInput;
 
-                      if (byteList[++k] >= 8 && byteList[k] <= 11)
+                      if (byteList[++k] >= (byte)InstanceCode.DiscreteInputPoint && byteList[k] <= (byte)InstanceCode.AnalogOutputPoint)
                       {
                           instanceData.Code = (InstanceCode)byteList[k];
                       }
@@ -1168,7 +1168,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                   {
                       if (instance.Code == InstanceCode.NotDefined)
                           continue;
-                      int tagIndex = (int)instance.Code - 8;
+                      int tagIndex = instance.Code - InstanceCode.DiscreteInputPoint;
                       string tag = signalTags[tagIndex];
                       uint deviceStartBit = m.DeviceMappingStart;
                       for (int i = 0; i < instance.Count; i++)

@@ -143,7 +143,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 			IOListViewLayout ioLayout = new IOListViewLayout();
 			try
 			{
-				String s = _fpSysSettings.GetProperty("IO View", "Signal view layout");
+				String s = _fpSysSettings.GetProperty(IOVIEW, SIGNAL_LAYOUT);
 	  
 				InitSignalLayoutSettingsTable();
 
@@ -158,7 +158,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				}
 				else
 				{
-					_fpSysSettings.SetProperty("IO View", "Signal view layout", "Default");
+					_fpSysSettings.SetProperty(IOVIEW, SIGNAL_LAYOUT, "Default");
 
 					if(_htSigViewLayouts.Contains("Default"))
 					{

@@ -960,8 +960,8 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                 byte[] pkt_str = null;
                 int actualDataRead = 0;
 
-                string path = devnet.CreateStringPath( 0xF6, 0x01, 0x03 );
-                devnet.PackENIPHeader(0x0E, path, null, out pkt_cmd);
+                string path = devnet.CreateStringPath( (byte)DeviceAccess.ENIP_Objects.Ethernet_Link_Object, 0x01, (byte)DeviceAccess.ENIP_Link_Object_Attr.MAC_Layer_Addr );
+                devnet.PackENIPHeader((byte)DeviceAccess.ServiceCode.GetAttributeSingle, path, null, out pkt_cmd);
                 devnet.DeviceName = _STREAMCHANNEL + this._selIODataInfo.Name;
 
                 // read from device

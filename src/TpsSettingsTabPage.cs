@@ -220,7 +220,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 
                 _tbNOfItems.Font = TpsFont.Font12;
                 _tbNOfItems.ForeColor = Color.Black;
-                _tbNOfItems.Text = "2048";
+                _tbNOfItems.Text = MAXVAL.ToString();
 
                 _tbNOfItems.Hide();
                 _tbNOfItems.TextChanged += new EventHandler(OnTbNOfItems_TextChanged);

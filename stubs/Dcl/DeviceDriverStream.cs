@@ -12,8 +12,9 @@ namespace DRAVEVIO.Controllers.Services
 {
     // These values make the request TpsCtrlViewIOUnitID builds from them, CreateStringPath(SrvEipBusRead,
     // ClassModuleIo, Id) packed with service CmdRRData, the same MAC address read as the one
-    // TpsCtrlIOSignals builds from literals: path "6,20 f6 24 01 30 03" (class 0xF6 Ethernet link
-    // object, instance 0x01, attribute 0x03 MAC address) with service 0x0E (Get Attribute Single).
+    // TpsCtrlIOSignals builds from DeviceAccess's names: path "6,20 f6 24 01 30 03" (class 0xF6
+    // Ethernet link object, instance 0x01, attribute 0x03 MAC address) with service 0x0E (Get
+    // Attribute Single).
     public enum EnipServices
     {
         SrvEipBusRead = 0xF6
