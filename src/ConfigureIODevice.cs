@@ -1022,13 +1022,13 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                   configuredName = ethernetIpDeviceCfgType.Instances[i].Name;
               }
 
-              int haveMatch = Convert.ToInt32(_deviceData.Attributes["ConfigurationSize"]);
+              int deviceConfigurationSize = Convert.ToInt32(_deviceData.Attributes["ConfigurationSize"]);
               ethernetIpDeviceCfgType.GetParameter(
                 ethernetIpDeviceCfgType.Instances[i].Name, "ConfigurationSize", out valueInDB);
-              int idle = Convert.ToInt32(valueInDB);
+              int instanceConfigurationSize = Convert.ToInt32(valueInDB);
               bool idleMatch = false;
             
-              if (haveMatch == idle)
+              if (deviceConfigurationSize == instanceConfigurationSize)
               {
                   foreach (string s in _deviceData.Attributes.Keys)
                   {
@@ -1117,11 +1117,11 @@ namespace DRAVEVIO.Robotics.Tps.Controls
               }
               CfgType ethernetIpDeviceCfgType = new CfgType(_enipCfgTypeInfo);
 
-              uint bitSize = _deviceData.InputBitSize / 8;
+              uint inByteSize = _deviceData.InputBitSize / 8;
               uint outByteSize = _deviceData.OutputBitSize / 8;
-              if (bitSize * 8 < _deviceData.InputBitSize)
+              if (inByteSize * 8 < _deviceData.InputBitSize)
               {
-                  bitSize++;
+                  inByteSize++;
               }
               if (outByteSize * 8 < _deviceData.OutputBitSize)
               {
@@ -1155,7 +1155,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
               }
 
               // signals must be placed in bytes, input or output, not mixed i.e bits
-              ethernetIpDeviceCfgType.SetParameter(deviceName, "InputSize", bitSize.ToString());
+              ethernetIpDeviceCfgType.SetParameter(deviceName, "InputSize", inByteSize.ToString());
               ethernetIpDeviceCfgType.SetParameter(deviceName, "OutputSize", outByteSize.ToString());
 
               //Now create signals

@@ -241,13 +241,13 @@ namespace DRAVEVIO.Robotics.Tps.Controls
             // sent; a null path throws here.
             path = path.Trim();
             //create byte array
-            byte strAsciiTriggerLength = (byte)path.Length;
+            byte pathLength = (byte)path.Length;
             // The layout is one path-size marker byte, one service code byte, one path length
             // byte, the path characters, then the payload. For example, the path "6,20 f6 24 01 30
             // 03" is 19 characters, so with no data the array is 22 bytes and the path fills
             // indices 3 to 21. The length is stored in a single byte, so a path must stay at or
             // under 255 characters.
-            int nLength = 1 + 1 + 1 + strAsciiTriggerLength + nDataLength;
+            int nLength = 1 + 1 + 1 + pathLength + nDataLength;
             rawData = new byte[nLength];
 
             //correct EPath size
@@ -255,10 +255,10 @@ namespace DRAVEVIO.Robotics.Tps.Controls
             //ServiceRequest
             rawData[1] = serviceCode;
             //length of the following bytes
-            rawData[2] = strAsciiTriggerLength;
+            rawData[2] = pathLength;
 
             //copy the string ascii bytes at the right place into array
-            for (int i = 0; i < strAsciiTriggerLength; i++)
+            for (int i = 0; i < pathLength; i++)
             {
                 // Each character is cast straight to a byte, so only its low 8 bits are sent; the
                 // path is expected to be ASCII.
@@ -269,7 +269,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
             if (nDataLength > 0)
             {
                 //package the data behind the required bytes
-                Array.Copy(data, 0, rawData, strAsciiTriggerLength + 3, nDataLength);
+                Array.Copy(data, 0, rawData, pathLength + 3, nDataLength);
             }
 
         }

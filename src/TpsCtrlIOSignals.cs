@@ -1215,7 +1215,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				}
 				else if (this._numpadVisible == false)
 				{
-					double dummyLimit = 0;
+					double limit = 0;
 
 					if (null == this._ionumpad)
 					{
@@ -1246,10 +1246,10 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                     }
 					this._ionumpad.Value = double.Parse(valStr, System.Globalization.NumberStyles.Float, _nfiUS);
 
-					this._dclIO.ReadSignalMinValue(this._selIODataInfo, out dummyLimit);
-					this._ionumpad.MinValue = dummyLimit;
-					this._dclIO.ReadSignalMaxValue(this._selIODataInfo, out dummyLimit);
-					this._ionumpad.MaxValue = dummyLimit;
+					this._dclIO.ReadSignalMinValue(this._selIODataInfo, out limit);
+					this._ionumpad.MinValue = limit;
+					this._dclIO.ReadSignalMaxValue(this._selIODataInfo, out limit);
+					this._ionumpad.MaxValue = limit;
 					this._ionumpad.EnablePoint = !(((int)this._selIODataInfo.FilterType & (int)IOFilterType.Group) == (int)IOFilterType.Group);
 					this._ionumpad.EnableSign = ((this._ionumpad.MinValue < 0) || (this._ionumpad.Value < 0));
 
@@ -2161,13 +2161,13 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 			}
 		}
 
-		private void SetUpConfigureMenu(IOBusPhysicalState _busState, bool _ctrlOpModeIsManual, bool _busStateEnablingFactor)
+		private void SetUpConfigureMenu(IOBusPhysicalState busState, bool ctrlOpModeIsManual, bool busStateEnablingFactor)
         {
             this.Menu.MenuItems[4].Text = this._tpsRM.GetString("VIEWIO_TXT_VIEWCMDCONFFIGURE");
             this.Menu.MenuItems[4].MenuItems.Clear();
-            if (_busStateEnablingFactor == true)
+            if (busStateEnablingFactor == true)
             {
-                if (_ctrlOpModeIsManual == true)
+                if (ctrlOpModeIsManual == true)
                 {
                     this.Menu.MenuItems[4].Enabled = true;
                 }

@@ -154,16 +154,16 @@ namespace DRAVEVIO.Robotics.Tps.Controls
         /// <summary>
         /// Formats the ints to be in order 
         /// </summary>
-        string _formatInteger(int Int)
+        string _formatInteger(int value)
         {
             try
             {
-                if (Int < 10)
-                    return "00" + Int.ToString();
-                if (Int < 100)
-                    return "0" + Int.ToString();
+                if (value < 10)
+                    return "00" + value.ToString();
+                if (value < 100)
+                    return "0" + value.ToString();
 
-                return Int.ToString();
+                return value.ToString();
             }
             catch (Exception ex)
             {
@@ -195,8 +195,8 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                     catch (GeneralException gEx)
                     {
 
-                        bool statusOk = ShowErrorMessage((ReturnCodeRobAPI)gEx.HResult);
-                        if (statusOk == false)
+                        bool unitIsDisabled = ShowErrorMessage((ReturnCodeRobAPI)gEx.HResult);
+                        if (unitIsDisabled == false)
                         {
                             ExceptionHelp.TraceUnhandledSystemExceptions(this, "_updateListView", gEx, " Could not get unit data! ");
                         }
@@ -264,8 +264,8 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                     }
                     catch (GeneralException gEx)
                     {
-                        bool statusOk = ShowErrorMessage((ReturnCodeRobAPI)gEx.HResult);
-                        if (statusOk == false)
+                        bool unitIsDisabled = ShowErrorMessage((ReturnCodeRobAPI)gEx.HResult);
+                        if (unitIsDisabled == false)
                         {
                             ExceptionHelp.TraceUnhandledSystemExceptions(this, "_updateListView", gEx, " Could not get unit data! ");
                         }
