@@ -1,4 +1,4 @@
-// One test a job for devices (units) and networks (buses) (DESIGN.md §5), run from the start as a user works the view.
+// One test a job for devices (units) and networks (buses), run from the start as a user works the view.
 using System.Linq;
 using System.Windows.Forms;
 using DRAVEVIO.Robotics.Dcl;
@@ -15,7 +15,7 @@ namespace IOView.Tests
     public class DeviceJobsTests
     {
         [Fact]
-        public void J4_DevicesListShowsNetworkAddressAndState()
+        public void DevicesListShowsNetworkAddressAndState()
         {
             using (ViewHarness h = new ViewHarness(c => c.Replace("Label=\"EtherNet/IP scanner\" Address=\"192.0.2.10\"", "Label=\"EtherNet/IP scanner\" Address=\"192.0.2.11\"")))
             {
@@ -29,7 +29,7 @@ namespace IOView.Tests
         }
 
         [Fact]
-        public void J5_NetworksListShowsAddressOrSimulatedAndState()
+        public void NetworksListShowsAddressOrSimulatedAndState()
         {
             using (ViewHarness h = new ViewHarness())
             {
@@ -42,7 +42,7 @@ namespace IOView.Tests
         }
 
         [Fact]
-        public void J14_DeviceIsDisabledAndEnabledFromTheBar()
+        public void DeviceIsDisabledAndEnabledFromTheBar()
         {
             using (ViewHarness h = new ViewHarness())
             {
@@ -59,7 +59,7 @@ namespace IOView.Tests
         }
 
         [Fact]
-        public void J15_DeviceSignalsViewListsItsSignalsWithMapLayoutAndFilter()
+        public void DeviceSignalsViewListsItsSignalsWithMapLayoutAndFilter()
         {
             using (ViewHarness h = new ViewHarness())
             {
@@ -84,7 +84,7 @@ namespace IOView.Tests
         }
 
         [Fact]
-        public void J16_DeviceStateViewShowsBitsRefreshesAndReportsUnconnectedAndDisabled()
+        public void DeviceStateViewShowsBitsRefreshesAndReportsUnconnectedAndDisabled()
         {
             using (ViewHarness h = new ViewHarness())
             {
@@ -138,7 +138,7 @@ namespace IOView.Tests
         }
 
         [Fact]
-        public void J17_IdentificationShowsTheDevicesMacAddress()
+        public void IdentificationShowsTheDevicesMacAddress()
         {
             using (ViewHarness h = new ViewHarness())
             {
@@ -152,7 +152,7 @@ namespace IOView.Tests
         }
 
         [Fact]
-        public void J18_NetworkIdentificationListsDevicesWithIpAndMacAddresses()
+        public void NetworkIdentificationListsDevicesWithIpAndMacAddresses()
         {
             using (ViewHarness h = new ViewHarness())
             {
@@ -170,7 +170,7 @@ namespace IOView.Tests
         }
 
         [Fact]
-        public void J19_DeviceNetInErrorIsStarted()
+        public void DeviceNetInErrorIsStarted()
         {
             using (ViewHarness h = new ViewHarness())
             {
@@ -186,7 +186,7 @@ namespace IOView.Tests
         }
 
         [Fact]
-        public void J20_ScanIsConfirmedReportedAndFollowedByAWarmRestart()
+        public void ScanIsConfirmedReportedAndFollowedByAWarmRestart()
         {
             using (ViewHarness h = new ViewHarness())
             {
@@ -204,7 +204,7 @@ namespace IOView.Tests
         }
 
         [Fact]
-        public void J21_LocalDeviceIsConfiguredAndItsSignalsAppearAfterTheWarmRestart()
+        public void LocalDeviceIsConfiguredAndItsSignalsAppearAfterTheWarmRestart()
         {
             using (ViewHarness h = new ViewHarness())
             {
@@ -251,7 +251,7 @@ namespace IOView.Tests
         }
 
         [Fact]
-        public void J22_ResourceManagerTurnsConfigurationNamesAndValuesIntoText()
+        public void ResourceManagerTurnsConfigurationNamesAndValuesIntoText()
         {
             using (new ViewHarness(null, false))
             using (TpsCtrlIOResourceManager texts = new TpsCtrlIOResourceManager())

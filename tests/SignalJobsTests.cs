@@ -1,4 +1,4 @@
-// One test a job for the signal lists (DESIGN.md §5), run from the start as a user works the view.
+// One test a job for the signal lists, run from the start as a user works the view.
 using System;
 using System.Linq;
 using System.Windows.Forms;
@@ -14,7 +14,7 @@ namespace IOView.Tests
     public class SignalJobsTests
     {
         [Fact]
-        public void J1_StartListsMostCommonSignalsWithTitleAndCount()
+        public void StartListsMostCommonSignalsWithTitleAndCount()
         {
             using (ViewHarness h = new ViewHarness())
             {
@@ -27,7 +27,7 @@ namespace IOView.Tests
         }
 
         [Fact]
-        public void J2_ViewMenuListsEachKindSortedByName()
+        public void ViewMenuListsEachKindSortedByName()
         {
             using (ViewHarness h = new ViewHarness())
             {
@@ -52,7 +52,7 @@ namespace IOView.Tests
         }
 
         [Fact]
-        public void J3_SimulatedSignalsListShowsOnlyTheSimulatedOnes()
+        public void SimulatedSignalsListShowsOnlyTheSimulatedOnes()
         {
             using (ViewHarness h = new ViewHarness())
             {
@@ -65,7 +65,7 @@ namespace IOView.Tests
         }
 
         [Fact]
-        public void J6_AliasListShowsVisibleDigitalAliasesAndRefreshes()
+        public void AliasListShowsVisibleDigitalAliasesAndRefreshes()
         {
             using (ViewHarness h = new ViewHarness())
             {
@@ -82,7 +82,7 @@ namespace IOView.Tests
         }
 
         [Fact]
-        public void J7_NameAndCategoryFiltersAreKeptPerListAndSurviveARestart()
+        public void NameAndCategoryFiltersAreKeptPerListAndSurviveARestart()
         {
             using (ViewHarness h = new ViewHarness())
             {
@@ -105,7 +105,7 @@ namespace IOView.Tests
         }
 
         [Fact]
-        public void J8_FilterLimitIsEditedOnTheKeypadAndLongerListsOpenTheFilterPanel()
+        public void FilterLimitIsEditedOnTheKeypadAndLongerListsOpenTheFilterPanel()
         {
             using (ViewHarness h = new ViewHarness())
             {
@@ -135,7 +135,7 @@ namespace IOView.Tests
         }
 
         [Fact]
-        public void J9_LayoutChoiceShowsLabelsAndSurvivesARestart()
+        public void LayoutChoiceShowsLabelsAndSurvivesARestart()
         {
             using (ViewHarness h = new ViewHarness())
             {
@@ -155,7 +155,7 @@ namespace IOView.Tests
         }
 
         [Fact]
-        public void J10_DigitalOutputAndSimulatedInputAreSetWithZeroAndOne()
+        public void DigitalOutputAndSimulatedInputAreSetWithZeroAndOne()
         {
             using (ViewHarness h = new ViewHarness())
             {
@@ -176,7 +176,7 @@ namespace IOView.Tests
         }
 
         [Fact]
-        public void J11_AnalogValueIsEnteredWithinItsLimitsOnTheNumericEditor()
+        public void AnalogValueIsEnteredWithinItsLimitsOnTheNumericEditor()
         {
             using (ViewHarness h = new ViewHarness())
             {
@@ -202,7 +202,7 @@ namespace IOView.Tests
         }
 
         [Fact]
-        public void J12_SimulateAndUnsimulateShowInTheValue()
+        public void SimulateAndUnsimulateShowInTheValue()
         {
             using (ViewHarness h = new ViewHarness())
             {
@@ -218,7 +218,7 @@ namespace IOView.Tests
         }
 
         [Fact]
-        public void J13_VisibleRowsFollowSignalUnitAndBusChangesAlsoAfterScrolling()
+        public void VisibleRowsFollowSignalUnitAndBusChangesAlsoAfterScrolling()
         {
             using (ViewHarness h = new ViewHarness())
             {
@@ -246,7 +246,7 @@ namespace IOView.Tests
         }
 
         [Fact]
-        public void J23_AutoModeWritesFollowEachSignalsAccessAndTheKeyUpdatesTheBar()
+        public void AutoModeWritesFollowEachSignalsAccessAndTheKeyUpdatesTheBar()
         {
             using (ViewHarness h = new ViewHarness(c => c.Replace("OperatingMode=\"ManualReducedSpeed\"", "OperatingMode=\"Auto\"")))
             {
@@ -269,7 +269,7 @@ namespace IOView.Tests
         }
 
         [Fact]
-        public void J23_SystemFailureRefusesWritesWithAMessage()
+        public void SystemFailureRefusesWritesWithAMessage()
         {
             using (ViewHarness h = new ViewHarness())
             {
@@ -282,7 +282,7 @@ namespace IOView.Tests
         }
 
         [Fact]
-        public void J24_ReflectorMessagesUpdateTheBarAndTheMostCommonList()
+        public void ReflectorMessagesUpdateTheBarAndTheMostCommonList()
         {
             using (ViewHarness h = new ViewHarness(c => c.Replace("<Grant Right=\"UAS_IO_WRITE\" />", ""), false))
             {
@@ -307,7 +307,7 @@ namespace IOView.Tests
         }
 
         [Fact]
-        public void J25_DeactivatedTabGetsNoUpdatesUntilActivatedAgain()
+        public void DeactivatedTabGetsNoUpdatesUntilActivatedAgain()
         {
             using (ViewHarness h = new ViewHarness())
             {
