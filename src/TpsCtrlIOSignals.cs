@@ -269,7 +269,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 
 					if (this._bSelected)
 					{
-						if (((int)this._selIODataInfo.FilterType & (int)IOFilterType.Group) > 0 || ((int)this._selIODataInfo.FilterType & (int)IOFilterType.Analog) > 0)
+						if ((this._selIODataInfo.FilterType & IOFilterType.Group) > 0 || (this._selIODataInfo.FilterType & IOFilterType.Analog) > 0)
 						{
 							base.Menu.MenuItems[1].Toggle = ( InternalStateType.Normal == this._internalState ? true : false);
 						}
@@ -599,7 +599,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 					switch (colName)
 					{
 						case "Value":
-							if (((int)data.FilterType & (int)IOFilterType.Analog) > 0)
+							if ((data.FilterType & IOFilterType.Analog) > 0)
 							{
 								text = state.Value.ToString(IOSettings.AnalogFormat, System.Globalization.CultureInfo.InvariantCulture);
 							}
@@ -1126,7 +1126,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 					value = this._ionumpad.Value;
 					this._dclIO.WriteSignal(this._selIODataInfo, value);
 
-					if (((int)this._selIODataInfo.FilterType & (int)IOFilterType.Group) > 0)
+					if ((this._selIODataInfo.FilterType & IOFilterType.Group) > 0)
 					{
 						this._listView.SelectedItem.SubItems[1].Text = value.ToString(IOSettings.DigitalFormat, System.Globalization.CultureInfo.InvariantCulture);
 					}
@@ -1190,7 +1190,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 
 				this._numpadVisible = false;
 
-				if (((int)this._selIODataInfo.FilterType & (int)IOFilterType.Group) > 0)
+				if ((this._selIODataInfo.FilterType & IOFilterType.Group) > 0)
 				{
 					for (int i = 0; i < this.Menu.MenuItems.Count; i++)
 					{
@@ -1224,7 +1224,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 					}
 					this._ionumpad.Closed += new EventHandler(this._ionumpad_Closed);
 
-					if (((int)this._selIODataInfo.FilterType & (int)IOFilterType.Group) > 0 || ((int)this._selIODataInfo.FilterType & (int)IOFilterType.Digital) > 0)
+					if ((this._selIODataInfo.FilterType & IOFilterType.Group) > 0 || (this._selIODataInfo.FilterType & IOFilterType.Digital) > 0)
 					{
 						this._ionumpad.Decimal = false;
 					}
@@ -1250,12 +1250,12 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 					this._ionumpad.MinValue = limit;
 					this._dclIO.ReadSignalMaxValue(this._selIODataInfo, out limit);
 					this._ionumpad.MaxValue = limit;
-					this._ionumpad.EnablePoint = !(((int)this._selIODataInfo.FilterType & (int)IOFilterType.Group) == (int)IOFilterType.Group);
+					this._ionumpad.EnablePoint = !((this._selIODataInfo.FilterType & IOFilterType.Group) == IOFilterType.Group);
 					this._ionumpad.EnableSign = ((this._ionumpad.MinValue < 0) || (this._ionumpad.Value < 0));
 
 					this._ionumpad.ShowMe(this);
 
-					if (((int)this._selIODataInfo.FilterType & (int)IOFilterType.Group) > 0)
+					if ((this._selIODataInfo.FilterType & IOFilterType.Group) > 0)
 					{
 						this._launchTextBox(this._ionumpad.Value.ToString(IOSettings.DigitalFormat, System.Globalization.CultureInfo.InvariantCulture));
 					}
@@ -1462,7 +1462,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 				{
 					this._selIODataInfo = (IODataInfo)selItem.Tag;
 
-					if (selItem.SubItems[1].Text != "X" && !this._dclIO.GetSignalCategory(this._selIODataInfo).Equals("safety") && ((int)this._selIODataInfo.FilterType & (int)IOFilterType.SendMessage) == 0)
+					if (selItem.SubItems[1].Text != "X" && !this._dclIO.GetSignalCategory(this._selIODataInfo).Equals("safety") && (this._selIODataInfo.FilterType & IOFilterType.SendMessage) == 0)
 					{
 						this._adjustCommandBar((IODataInfo)selItem.Tag);
 					}
@@ -1847,7 +1847,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 					this._initFilterPanelMenuItem_Invoke();
                     
 					//GROUP OR ANALOG SIGNAL
-					if ( ( (int)dataInfo.FilterType & (int)IOFilterType.Group) > 0 || ((int)dataInfo.FilterType & (int)IOFilterType.Analog) > 0 )
+					if ( ( dataInfo.FilterType & IOFilterType.Group) > 0 || (dataInfo.FilterType & IOFilterType.Analog) > 0 )
 					{
 
 						if (null != this._grantWriteIO || (null == this._grantWriteIO && !UASViewLevelTypes.Watch.ToString().Equals(this._uasViewLevel)))
@@ -1885,7 +1885,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 
 							this.Menu.MenuItems[3].Pressed = blocked;
 
-							if (((int)dataInfo.FilterType & (int)IOFilterType.Input) > 0)
+							if ((dataInfo.FilterType & IOFilterType.Input) > 0)
 							{
 								// if signal in not simulated or is virtual let the menuebutton be enabled so I can change its value
 								if (isSignalVirtual == false)
@@ -1909,7 +1909,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 						}
 					}
 					//DIGITAL SIGNAL
-					else if ( ((int)dataInfo.FilterType & (int)IOFilterType.Digital) > 0 )
+					else if ( (dataInfo.FilterType & IOFilterType.Digital) > 0 )
 					{
 						// No control, no cmdbar buttons for 0 and 1
 						if (null != this._grantWriteIO || (null== this._grantWriteIO && !UASViewLevelTypes.Watch.ToString().Equals(this._uasViewLevel)))
@@ -1947,7 +1947,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 								this.Menu.MenuItems[3].Text = "";
 							}
 
-							if (((int)dataInfo.FilterType & (int)IOFilterType.Input) > 0)
+							if ((dataInfo.FilterType & IOFilterType.Input) > 0)
 							{
 								if (isSignalVirtual == false || this._currentOpMode == DRAVEVIO.Robotics.Dcl.Controller.OperatingModeType.Auto)
 								{
@@ -1966,7 +1966,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
                                 this.Menu.MenuItems[2].Enabled = true;
 							}
 
-							if (((int)dataInfo.FilterType & (int)IOFilterType.Output) > 0)
+							if ((dataInfo.FilterType & IOFilterType.Output) > 0)
 							{
                                 this.Menu.MenuItems[1].Enabled = true;
                                 this.Menu.MenuItems[2].Enabled = true;
@@ -3081,7 +3081,7 @@ namespace DRAVEVIO.Robotics.Tps.Controls
 					switch (colName)
 					{
 						case "Value":
-							if (((int)data.FilterType & (int)IOFilterType.Analog) > 0)
+							if ((data.FilterType & IOFilterType.Analog) > 0)
 							{
 								text = state.Value.ToString(IOSettings.AnalogFormat, System.Globalization.CultureInfo.InvariantCulture);
 							}
