@@ -9,7 +9,6 @@ using DRAVEVIO.Robotics.Dcl.IOSystem;
 using DRAVEVIO.Robotics.Tps.Settings;
 using DRAVEVIO.Robotics.Dcl;
 using DRAVEVIO.Robotics.Dcl.Cfg;
-using Menu = DRAVEVIO.Robotics.Tps.Windows.Forms.Menu;
 using MenuItem = DRAVEVIO.Robotics.Tps.Windows.Forms.MenuItem;
 using ListView = DRAVEVIO.Robotics.Tps.Windows.Forms.ListView;
 using ListViewItem = DRAVEVIO.Robotics.Tps.Windows.Forms.ListViewItem;
